@@ -17,6 +17,8 @@ namespace xlser
         static System.Collections.Hashtable ids = new System.Collections.Hashtable();
         // 場所用ハッシュテーブル.
         static System.Collections.Hashtable place = new System.Collections.Hashtable();
+        // ゲームプロジェクトのルート. 環境変数 XY_PROJECT で指す.
+        static string root = Environment.GetEnvironmentVariable("XY_PROJECT") ?? @"C:\home\xy_project";
 
         /// <summary> 多言語定義ファイルから、日本語のメッセージテーブルをつくる. </summary>
         static void tmpMsgForXlsInit()
@@ -24,7 +26,7 @@ namespace xlser
             // The file is read as a state machine: a Label line, then the Japanese-language line,
             // then the text line, in that order; lines between them are ignored until the awaited
             // line appears.
-            System.IO.StreamReader sr = new System.IO.StreamReader(@"C:\home\xy_project\resource\message\msproj\src\apparel_name.mstxt", System.Text.Encoding.GetEncoding("Shift_JIS"));
+            System.IO.StreamReader sr = new System.IO.StreamReader(root + "/resource/message/msproj/src/apparel_name.mstxt", System.Text.Encoding.GetEncoding("Shift_JIS"));
 
             string status = "label";
 
@@ -78,7 +80,7 @@ namespace xlser
         /// <summary> プリプロセッサ定義ファイルから場所の値を保存する.</summary>
         static void tmpPlaceInit()
         {
-            System.IO.StreamReader sr = new System.IO.StreamReader(@"C:\home\xy_project\prog\include\system\dress_up\resource_define\DressUpTr0001_00ResourceDefinePlace.h", System.Text.Encoding.GetEncoding("Shift_JIS"));
+            System.IO.StreamReader sr = new System.IO.StreamReader(root + "/prog/include/system/dress_up/resource_define/DressUpTr0001_00ResourceDefinePlace.h", System.Text.Encoding.GetEncoding("Shift_JIS"));
 
             List<string> buffer = new List<string>();
 
@@ -124,7 +126,7 @@ namespace xlser
         /// <summary> プリプロセッサ定義ファイルからIDの値を保存する.</summary>
         static void tmpIDInit()
         {
-            System.IO.StreamReader sr = new System.IO.StreamReader(@"C:\home\xy_project\prog\include\system\dress_up\resource_define\DressUpTr0001_00ResourceDefineId.h", System.Text.Encoding.GetEncoding("Shift_JIS"));
+            System.IO.StreamReader sr = new System.IO.StreamReader(root + "/prog/include/system/dress_up/resource_define/DressUpTr0001_00ResourceDefineId.h", System.Text.Encoding.GetEncoding("Shift_JIS"));
             
             List<string> buffer = new List<string>();
 
@@ -169,7 +171,7 @@ namespace xlser
         /// <summary> メッセージテーブル定義ファイルからメッセージIDを保存する.</summary>
         static void tmpMsgInit()
         {
-            System.IO.StreamReader sr = new System.IO.StreamReader(@"C:\home\xy_project\prog\include\message\msg_apparel_name.h", System.Text.Encoding.GetEncoding("Shift_JIS"));
+            System.IO.StreamReader sr = new System.IO.StreamReader(root + "/prog/include/message/msg_apparel_name.h", System.Text.Encoding.GetEncoding("Shift_JIS"));
 
             List<string> buffer = new List<string>();
 
@@ -215,6 +217,8 @@ namespace xlser
         // 引数 <excelファイルパス> <kisekae | manekin | set> 
         static void Main(string[] args)
         {
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+
             // All four lookup tables must be filled before any sheet row is converted.
             tmpPlaceInit();
             tmpIDInit();
