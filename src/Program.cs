@@ -615,6 +615,7 @@ namespace xlser
                         if(mode == "set")
                         {
                             def_name += "ID_face01";
+                            fashion.face = def_name;
                             headbinw.WriteLine("static const " + macro_head + data_name + " =");
                         }
 
