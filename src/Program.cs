@@ -448,8 +448,8 @@ namespace xlser
 
                     headbinw.WriteLine("#include \"DressUpData.h\"");
                     headbinw.WriteLine("");
-                    headbinw.WriteLine("using namespace xy_system {");
-                    headbinw.WriteLine("using namespace dress_up {");
+                    headbinw.WriteLine("namespace xy_system {");
+                    headbinw.WriteLine("namespace dress_up {");
                     headbinw.WriteLine("/////////////////////////////////////////////////////////////");
 
                     if(mode == "manekin")
@@ -661,8 +661,8 @@ namespace xlser
                         headbinw.WriteLine("};");
                     }
                     headbinw.WriteLine("/////////////////////////////////////////////////////////////");
-                    headbinw.WriteLine("} // using namespace dress_up");
-                    headbinw.WriteLine("} // using namespace xy_system");
+                    headbinw.WriteLine("} // namespace dress_up");
+                    headbinw.WriteLine("} // namespace xy_system");
 
                     headbinw.Close();
                     break;

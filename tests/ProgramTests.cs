@@ -41,16 +41,16 @@ namespace xlser.Tests
         const string Head = """
             #include "DressUpData.h"
 
-            using namespace xy_system {
-            using namespace dress_up {
+            namespace xy_system {
+            namespace dress_up {
             /////////////////////////////////////////////////////////////
 
             """;
 
         const string Tail = """
             /////////////////////////////////////////////////////////////
-            } // using namespace dress_up
-            } // using namespace xy_system
+            } // namespace dress_up
+            } // namespace xy_system
 
             """;
 
