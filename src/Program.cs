@@ -96,9 +96,9 @@ namespace xlser
             int i_buffer = 2;
             for (;;)
             {
-                string[] lines = buffer[i_buffer++].Split(new char[] { ' ' });
+                string[] tokens = buffer[i_buffer++].Split(new char[] { ' ' });
 
-                if(lines[0] == "};")
+                if(tokens[0] == "};")
                 {
                     break;
                 }
@@ -106,7 +106,7 @@ namespace xlser
                 // Each place row is split on single spaces, so the value is taken from token 5
                 // with its trailing comma removed and the key from token 8; a change in spacing or
                 // layout of the header moves these positions and breaks the parse.
-                place.Add(lines[8], short.Parse(lines[5].TrimEnd(new char[] { ',' })));
+                place.Add(tokens[8], short.Parse(tokens[5].TrimEnd(new char[] { ',' })));
             }
         }
 
@@ -139,9 +139,9 @@ namespace xlser
             int i_buffer = 2;
             for(;;)  
             {
-                string[] lines = buffer[i_buffer++].Split(new char[] {' '});
+                string[] tokens = buffer[i_buffer++].Split(new char[] {' '});
 
-                if(lines[0] == "};")
+                if(tokens[0] == "};")
                 {
                     break;
                 }
@@ -149,8 +149,8 @@ namespace xlser
                 // Token 2 loses its first three characters before it becomes the key, so the
                 // spreadsheet holds the ID name without that prefix; a duplicate name makes
                 // Hashtable.Add throw.
-                string id = lines[2].Substring(3);
-                string val = lines[5].TrimEnd(new char[] { ',' });
+                string id = tokens[2].Substring(3);
+                string val = tokens[5].TrimEnd(new char[] { ',' });
 
                 ids.Add(id, short.Parse(val));
             }
@@ -186,9 +186,9 @@ namespace xlser
             int i_buffer = 11;
             for (; ; )
             {
-                string[] lines = buffer[i_buffer++].Split(new char[] { '\t' });
+                string[] tokens = buffer[i_buffer++].Split(new char[] { '\t' });
 
-                if (lines[0] == "")
+                if (tokens[0] == "")
                 {
                     break;
                 }
@@ -196,7 +196,7 @@ namespace xlser
                 // Token 3 has its first character and any trailing ')' removed before parsing, so
                 // a value written as one leading character, a number and a closing parenthesis
                 // becomes a short; anything else makes short.Parse throw.
-                table.Add(lines[1], short.Parse(lines[3].Substring(1).TrimEnd(new char[] { ')' })));
+                table.Add(tokens[1], short.Parse(tokens[3].Substring(1).TrimEnd(new char[] { ')' })));
             }
         }
         /// <summary> メッセージテーブル定義ファイルからmsg_IDを取得する</summary>
