@@ -584,17 +584,17 @@ namespace xlser
                             break;
                         }
 
-                        string def_name = head;
+                        string face_name = head;
 
                         if (mode == "manekin")
                         {
 
                             // In manekin mode skin, hair colour and face are always overwritten
                             // with fixed values, whatever the sheet holds.
-                            def_name = head + "ID_face00";
+                            face_name = head + "ID_face00";
                             fashion.skin = head + "SKIN_00";
                             fashion.haircolor = head + "HAIRCOLOR_00";
-                            fashion.face = def_name;
+                            fashion.face = face_name;
 
                             // Fields compared with "ID_SYSTEM_NONE" rely on FashionData defaults;
                             // an assigned item always carries the head prefix and so never
@@ -614,8 +614,8 @@ namespace xlser
 
                         if(mode == "set")
                         {
-                            def_name += "ID_face01";
-                            fashion.face = def_name;
+                            face_name += "ID_face01";
+                            fashion.face = face_name;
                             headbinw.WriteLine("static const " + macro_head + data_name + " =");
                         }
 
